@@ -68,7 +68,8 @@ namespace KactusComClient
         #region IAppServer Members
         /// <summary>
         /// FaultException is caught first because it derives from CommunicationException. A
-        /// server-side fault is reported, not retried.
+        /// server-side fault is reported, not retried. So is a timeout: the server may already have
+        /// applied the delta.
         /// </summary>
         public Object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -92,11 +93,9 @@ namespace KactusComClient
                 resul = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return resul == null ? DBNull.Value : resul;
             }
-            catch (TimeoutException)
+            catch (TimeoutException toutexc)
             {
-                InicializaServer();
-                resul = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return resul == null ? DBNull.Value : resul;
+                throw new COMException(toutexc.GetType().FullName + Message);
             }
             catch (Exception ex)
             {
@@ -526,15 +525,11 @@ namespace KactusComClient
             object[] OutObj2;
             int resul2;
 
-            object[] InObj3;
-            object[] OutObj3;
-            int resul3;
-
             try
             {
                 InObj = (object[])pDataIN;
                 // pStError is assigned by the proxy call. The throwing catches need no value, and
-                // the retry handlers set it again.
+                // the retry handler sets it again.
                 resul = com.EjecutarSQL(InObj, out OutObj, out pStError);
                 pDataOUT = OutObj;
                 return resul;
@@ -545,21 +540,17 @@ namespace KactusComClient
             }
             catch (CommunicationException)
             {
-                // Rebuilds the channel and logs in, then resends the same input once. The two
-                // retry paths differ only in variable names.
+                // Rebuilds the channel and logs in, then resends the same input once. A timeout is
+                // not retried: the server may already have run the statement.
                 InicializaServer();
                 InObj2 = (object[])pDataIN;
                 resul2 = com.EjecutarSQL(InObj2, out OutObj2, out pStError);
                 pDataOUT = OutObj2;
                 return resul2;
             }
-            catch (TimeoutException)
+            catch (TimeoutException toutexc)
             {
-                InicializaServer();
-                InObj3 = (object[])pDataIN;
-                resul3 = com.EjecutarSQL(InObj3, out OutObj3, out pStError);
-                pDataOUT = OutObj3;
-                return resul3;
+                throw new COMException(toutexc.GetType().FullName + "  " + Message);
             }
             catch (Exception ex)
             {

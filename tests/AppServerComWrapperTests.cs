@@ -4,6 +4,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using System.Text.RegularExpressions;
 using KactusComClient;
 using Xunit;
 
@@ -13,8 +14,22 @@ public class AppServerComWrapperTests : IDisposable
     private readonly string port;
     private ServiceHost host;
     private readonly AppServerComWrapper server = new AppServerComWrapper();
-    private readonly StringWriter llamadas = new StringWriter();
+    private readonly Registro llamadas = new Registro();
     private object owner = "dueño";
+
+    // What the stand-in prints; AlRecibir runs once a call has reached it, before it answers.
+    private class Registro : StringWriter
+    {
+        public Action AlRecibir;
+
+        public override void WriteLine(string value)
+        {
+            base.WriteLine(value);
+            Action accion = AlRecibir;
+            AlRecibir = null;
+            if (accion != null) accion();
+        }
+    }
 
     public AppServerComWrapperTests()
     {
@@ -191,8 +206,8 @@ public class AppServerComWrapperTests : IDisposable
             Assert.Throws<COMException>(() => server.BuscarFechaServidor()).Message);
     }
 
-    // Under Mono a lost connection reaches the first call as a TimeoutException: the members that
-    // retry on it reconnect, log in again with the saved data and answer.
+    // Under Mono a lost connection reaches the first call as a TimeoutException: AS_GetRecords,
+    // which retries on it, reconnects, logs in again with the saved data and answers.
     [Fact]
     public void ConexionPerdida_ReconectaIngresaYReintenta()
     {
@@ -200,14 +215,33 @@ public class AppServerComWrapperTests : IDisposable
         int n;
         object parametros = "";
         PerderConexion();
-        Assert.Equal(DBNull.Value, server.AS_ApplyUpdates("clientes", "delta", 0, out n, ref owner));
-        PerderConexion();
         Assert.Equal("SELECT", server.AS_GetRecords("clientes", -1, out n, 0, "SELECT", ref parametros, ref owner));
-        PerderConexion();
+    }
+
+    // The connection is lost after the server ran the call, before its answer: the call times out
+    // and is reported, not sent again.
+    [Fact]
+    public void ConexionPerdidaTrasEjecutar_NoReenvia()
+    {
+        int n;
         object datos;
         string error;
-        Assert.Equal(1, server.EjecutarSQL(new object[] { "SELECT 1" }, out datos, out error));
-        Assert.Equal(new object[] { "SELECT 1" }, (object[])datos);
+        Action[] sinReenvio =
+        {
+            () => server.AS_ApplyUpdates("clientes", "delta", 0, out n, ref owner),
+            () => server.EjecutarSQL(new object[] { "UPDATE t" }, out datos, out error),
+        };
+        Ingresar();
+        foreach (Action llamada in sinReenvio)
+        {
+            llamadas.AlRecibir = () => { lock (llamadas) { host.Abort(); host = AppServer.AppServerService.Open(port); } };
+            Assert.Contains(Inactividad, Assert.Throws<COMException>(llamada).Message);
+            lock (llamadas) { } // until the stand-in listens again
+            server.Set_Appserver("127.0.0.1", port);
+            Ingresar();
+        }
+        Assert.Single(Regex.Matches(llamadas.ToString(), "AS_ApplyUpdates clientes"));
+        Assert.Single(Regex.Matches(llamadas.ToString(), "EjecutarSQL UPDATE t"));
     }
 
     [Fact]
