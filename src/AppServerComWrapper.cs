@@ -48,7 +48,8 @@ namespace KactusComClient
         /// </summary>
         private void InicializaServer()
         {
-            // Replaces com. The faulted channel is left behind without being closed or aborted.
+            // Aborts the old channel, which may be faulted, before Set_Appserver replaces com.
+            ((IClientChannel)com).Abort();
             Set_Appserver(g_valueA, g_valueB);
             // ProgramLogin returns 0 on a communication error or timeout. That case therefore
             // passes here, and the retry that follows meets the failure itself.
