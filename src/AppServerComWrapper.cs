@@ -34,8 +34,8 @@ namespace KactusComClient
         /// The two values last passed to Set_Appserver. They are kept so the channel can be rebuilt
         /// with the same arguments.
         /// </summary>
-        private string g_valueA;
-        private string g_valueB;
+        private string g_host;
+        private string g_port;
 
         public AppServerComWrapper() 
         {
@@ -50,7 +50,7 @@ namespace KactusComClient
         {
             // Aborts the old channel, which may be faulted, before Set_Appserver replaces com.
             ((IClientChannel)com).Abort();
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_host, g_port);
             // ProgramLogin returns 0 on a communication error or timeout. That case therefore
             // passes here, and the retry that follows meets the failure itself.
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
@@ -61,8 +61,8 @@ namespace KactusComClient
 
         public void Set_Appserver(string valueA, string valueB)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_host = valueA;
+            g_port = valueB;
             com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerService>(valueA, valueB).Channel;
         }
 
