@@ -77,7 +77,7 @@ namespace KactusComClient
             object resul = null;
             try
             {
-                resul = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 // A null result becomes DBNull so the COM caller receives a variant instead of a
                 // null reference.
                 return resul == null ? DBNull.Value : resul;
@@ -91,7 +91,7 @@ namespace KactusComClient
                 // Only one retry is made. Any exception inside this handler, including one from
                 // the login, propagates raw instead of being wrapped.
                 InicializaServer();
-                resul = (object)com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
+                resul = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return resul == null ? DBNull.Value : resul;
             }
             catch (TimeoutException toutexc)
@@ -113,21 +113,21 @@ namespace KactusComClient
             object[] param;
             // A non-array value, such as "" from the line above, is wrapped in a one-element
             // array. For example, 5 becomes {5}.
-            if (Params is object[] && !(Params is DBNull))
+            if (Params is object[])
                 param = (object[])Params;
             else
             {
                 param = new object[1];
                 param[0] = Params;
             }
-            object task = null;
+            object resul = null;
             try
             {  
-                task = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                resul = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 // The caller's Params is always cleared to "". Values the server returned in param
                 // are never copied back.
                 Params = "";           
-                return task;
+                return resul;
             }
             catch (FaultException fault)
             {
@@ -136,16 +136,16 @@ namespace KactusComClient
             catch (CommunicationException)
             {
                 InicializaServer();
-                task = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                resul = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 Params = "";           
-                return task;
+                return resul;
             }
             catch (TimeoutException)
             {
                 InicializaServer();
-                task = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
+                resul = com.AS_GetRecords(ProviderName, Count, out RecsOut, Options, CommandText, ref param, ref OwnerData);
                 Params = "";           
-                return task;
+                return resul;
             }
             catch (Exception ex)
             {
@@ -274,7 +274,6 @@ namespace KactusComClient
             try
             {
                 com.AS_Execute(ProviderName, CommandText, ref Params, ref OwnerData);
-                return;
             }
             catch (FaultException fault)
             {
