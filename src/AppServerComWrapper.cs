@@ -311,11 +311,9 @@ namespace KactusComClient
                 object[] pDataIN = (object[])p_data_in;
                 object[] pDataOUT;
                 int resul;
-                string stringMessage;
 
-                resul = com.ProgramLogin(pDataIN, out pDataOUT, out stringMessage);
+                resul = com.ProgramLogin(pDataIN, out pDataOUT, out p_txtError);
                 p_data_out = pDataOUT;
-                p_txtError = stringMessage;
 
                 return resul;
             }
@@ -438,10 +436,8 @@ namespace KactusComClient
         {
             try
             {
-                object[] a1Programa;
-                a1Programa = (object[])pArrPrograma;
                 object[] DaOut;
-                com.BuscarPathProgramaArreglo(a1Programa, pStParams, pStTipUsua, pStCodUsua, out DaOut);
+                com.BuscarPathProgramaArreglo((object[])pArrPrograma, pStParams, pStTipUsua, pStCodUsua, out DaOut);
                 pDataOUT = DaOut;
             }
             catch (FaultException fault)
@@ -466,10 +462,7 @@ namespace KactusComClient
         {
             try
             {
-                object[] InObj;
-                InObj = (object[])pDataIN;
-                int res = com.GenerarRMT(InObj);
-                return res;
+                return com.GenerarRMT((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -493,9 +486,7 @@ namespace KactusComClient
         {
             try
             {
-                object[] InObj;
-                InObj = (object[])pDataIN;
-                com.AsignaEmpresa(InObj);
+                com.AsignaEmpresa((object[])pDataIN);
             }
             catch (FaultException fault)
             {
@@ -521,10 +512,6 @@ namespace KactusComClient
             object[] OutObj;
             int resul;
 
-            object[] InObj2;
-            object[] OutObj2;
-            int resul2;
-
             try
             {
                 InObj = (object[])pDataIN;
@@ -543,10 +530,10 @@ namespace KactusComClient
                 // Rebuilds the channel and logs in, then resends the same input once. A timeout is
                 // not retried: the server may already have run the statement.
                 InicializaServer();
-                InObj2 = (object[])pDataIN;
-                resul2 = com.EjecutarSQL(InObj2, out OutObj2, out pStError);
-                pDataOUT = OutObj2;
-                return resul2;
+                InObj = (object[])pDataIN;
+                resul = com.EjecutarSQL(InObj, out OutObj, out pStError);
+                pDataOUT = OutObj;
+                return resul;
             }
             catch (TimeoutException toutexc)
             {
